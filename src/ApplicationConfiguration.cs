@@ -10,7 +10,9 @@ namespace DealOrNoDeal
             Application.EnableVisualStyles();
             // This has to be set before the first window appears.
             Application.SetCompatibleTextRenderingDefault(false);
+#if NET
             Application.SetHighDpiMode(HighDpiMode.SystemAware);
+#endif
         }
     }
 }

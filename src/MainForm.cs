@@ -413,7 +413,11 @@ namespace DealOrNoDeal
                     // key keeps the default, and a broken file keeps all defaults.
                     var d = System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, object>>(File.ReadAllText(configPath));
                     if (d.ContainsKey("x") && d.ContainsKey("y"))
+                    {
                         this.Location = new Point(Convert.ToInt32(d["x"].ToString()), Convert.ToInt32(d["y"].ToString()));
+                        // Otherwise CenterScreen moves the window when it is shown.
+                        this.StartPosition = FormStartPosition.Manual;
+                    }
                     if (d.ContainsKey("sound"))
                         chkSound.Checked = Convert.ToBoolean(d["sound"].ToString());
                 }

@@ -81,6 +81,7 @@ namespace DealOrNoDeal.Tests
                 var player = Ui.Field<System.Media.SoundPlayer>(form, "soundPlayer");
                 var amounts = Ui.Field<Dictionary<int, double>>(form, "boxes");
                 var boxes = Ui.Boxes(form);
+                Ui.Sound(form).Checked = true;
                 boxes[1].PerformClick();
                 Assert.True(File.Exists(player.SoundLocation));
                 Assert.Equal("click.wav", Path.GetFileName(player.SoundLocation));

@@ -63,7 +63,7 @@ namespace DealOrNoDeal.Tests
             return dialogs;
         }
 
-        // Mono posts the awaits of every form to the first UI thread, so all games run on one.
+        // Under Mono an await in a form resumes only on the first UI thread, so all games run on it.
         private static readonly System.Collections.Concurrent.BlockingCollection<Action> Games = StartUiThread();
 
         private static System.Collections.Concurrent.BlockingCollection<Action> StartUiThread()

@@ -6,7 +6,7 @@ using System.Runtime.ExceptionServices;
 namespace DealOrNoDeal.Tests
 {
     /// <summary>
-    /// Runs a MainForm as Program does, on a UI thread of its own, and answers its dialogs.
+    /// Runs MainForms as Program does, one after another on a single UI thread, and answers their dialogs.
     /// </summary>
     internal static class Ui
     {

@@ -308,7 +308,7 @@ namespace DealOrNoDeal
             // Offer is the average of the unopened boxes plus the player's own box (its button is
             // disabled, so it needs the key test) times 0.5 + opened/50, truncated. At 6 opened
             // with an average of 10000, the factor is 0.62 and the offer is 6200.
-            int offer = (int)(boxes.Where(b => boxButtons[b.Key].Enabled || b.Key == myBox).Select(b => b.Value).ToList().Average() * (0.5 + (openedCount / 50.0)));
+            int offer = (int)(boxes.Where(b => boxButtons[b.Key].Enabled || b.Key == myBox).Select(b => b.Value).Average() * (0.5 + (openedCount / 50.0)));
             historyBox.AppendText($"💰 Оферта {offerHistory.Count + 1}: {FormatMoney(offer)} лв.\n");
             offerHistory.Add(offer);
 

@@ -389,7 +389,7 @@ namespace DealOrNoDeal
             // Ordering by random keys shuffles the values. Each of the 24 distinct values lands in
             // exactly one box, numbered 1 to 24.
             var shuffled = allValues.OrderBy(a => rand.Next()).ToList();
-            for (int i = 0; i < 24; i++) boxes[i + 1] = shuffled[i];
+            for (int i = 0; i < shuffled.Count; i++) boxes[i + 1] = shuffled[i];
         }
 
         // --- ПАМЕТ ---
